@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using LorvoLor;
+using MsProject;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,7 @@
 using Cinemachine;
 using Cysharp.Threading.Tasks;
 using LorvoLor;
+using MsProject;
 using R3;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -306,6 +307,8 @@ public class KaGameManager : SingletonMonoBehaviour<KaGameManager>
         if (_isGameEnd) return;
         _isGameEnd = true;
 
+        // RuntimeManipulator unlocks on this key.
+        PlayerPrefs.SetInt("GameClear", 1);
         _gameClearDirector.Play();
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using MsProject;
 using TransformHandles;
 using TransformHandles.Utils;
 using UnityEngine;
@@ -138,6 +139,10 @@ public class RuntimeManipulator : MonoBehaviour
         }
 
         if (!_handleVisible) return;
+
+        if (Input.GetKeyDown(KeyCode.W)) SetPosition();
+        if (Input.GetKeyDown(KeyCode.E)) SetRotation();
+        if (Input.GetKeyDown(KeyCode.R)) SetScale();
 
         if (!Input.GetMouseButtonDown(0)) return;
 

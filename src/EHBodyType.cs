@@ -1,0 +1,10 @@
+/// <summary>
+/// The body parts that PlayerHBody can point at.
+/// </summary>
+public enum EHBodyType
+{
+    Head,
+    Neck,
+    Chest,
+    Hip,
+}
