@@ -42,8 +42,11 @@ public static class Stage
             new() { Key = "TPS", VCam = tpsVCam },
         });
 
-        Add<CanvasFader>(Go("Fader"), "_canvasGroup", Group(Go("Fader/Screen"), 0));
-        Add<FadeManager>(Go("FadeManager"), "_canvasGroup", Group(Go("FadeManager/Screen"), 0));
+        var fader = Go("Fader");
+        Add<CanvasFader>(fader, "_canvasGroup", Group(Go("Screen", fader), 0));
+        // On a reload this copy destroys itself and the kept FadeManager goes on.
+        var fadeManager = Go("FadeManager");
+        Add<FadeManager>(fadeManager, "_canvasGroup", Group(Go("Screen", fadeManager), 0));
         var seSource = Go("AudioManager").AddComponent<AudioSource>();
         Add<AudioManager>(seSource.gameObject, "_seSource", seSource);
         var floatingText = Go("FloatingText");
@@ -51,7 +54,8 @@ public static class Stage
         var canvasStack = Go("CanvasStack");
         canvasStack.AddComponent<CanvasStackManager>();
         canvasStack.AddComponent<CanvasStackManagerSupport>();
-        foreach (var name in new[] { "Menu", "Option", "Parent", "Parent/Child" }) Go(name, canvasStack).AddComponent<Canvas>().enabled = false;
+        foreach (var name in new[] { "Menu", "Option", "Parent" }) Go(name, canvasStack).AddComponent<Canvas>().enabled = false;
+        Go("Child", canvasStack.transform.Find("Parent").gameObject).AddComponent<Canvas>().enabled = false;
 
         // The avatar: the unit that the insect sucks, and that hunts it.
         var avatar = Go("Avatar");
@@ -116,10 +120,10 @@ public static class Stage
         var kaAttack = ka.AddComponent<KaAttackController>();
         Add<DistanceHit>(Go("Sting", ka), "_targets", new List<DistanceHit.HBodyEntry> { new() { HBodyType = EHBodyType.Neck, Distance = 0.5f } },
             "_hitEffect", hitEffect, "_clipData", Set(new ScriptableClipData(), "_clip", new AudioClip { name = "StingSE" }), "_voiceKeyword", "Damage");
-        Add<KaTargetFaceIK>(avatar, "_headBone", head.transform, "_target", ka.transform);
+        var faceIK = Add<KaTargetFaceIK>(avatar, "_headBone", head.transform, "_target", ka.transform);
 
         Set(navMesh, "_unitComponent", unit, "_avatarDamageController", damage, "_target", ka.transform, "_animator", animator, "_mover", mover,
-            "_faceIK", avatar.GetComponent<KaTargetFaceIK>(), "_visionGauge", vision, "_huntTargetPoints", targetPoints,
+            "_faceIK", faceIK, "_visionGauge", vision, "_huntTargetPoints", targetPoints,
             "_huntStartVcam", huntStartVCam, "_huntStartShape", Shape("Surprise"), "_ka", ka, "_avatarStartPointId", "AvatarHunt",
             "_kaStartPointId", "KaHunt", "_poseController", poses, "_kaAttackController", kaAttack, "_activeColliders", new List<GameObject> { hand },
             "_meshColliders", new List<MeshCollider> { bodyCollider }, "_cameraGroup", cameraGroup, "_attackPrefab", attackEffect,
@@ -171,12 +175,10 @@ public static class Stage
         manipulator.AddComponent<RuntimeManipulator>();
     }
 
-    /// <summary>A new object under the parent (or at the root, or at a "Parent/Child" path) at a local position.</summary>
-    private static GameObject Go(string path, GameObject parent = null, Vector3 at = default)
+    /// <summary>A new object under the parent, or at the root, at a local position.</summary>
+    private static GameObject Go(string name, GameObject parent = null, Vector3 at = default)
     {
-        var names = path.Split('/', 2);
-        if (names.Length == 2) return Go(names[1], parent == null ? Host.Find(names[0]) : parent.transform.Find(names[0]).gameObject, at);
-        var go = new GameObject(path);
+        var go = new GameObject(name);
         go.transform.SetParent(parent?.transform, false);
         go.transform.localPosition = at;
         return go;

@@ -55,7 +55,7 @@ namespace Cysharp.Threading.Tasks
             where TAwaiter : ICriticalNotifyCompletion where TStateMachine : IAsyncStateMachine => _builder.AwaitUnsafeOnCompleted(ref awaiter, ref stateMachine);
     }
 
-    /// <summary>Builds a UniTaskVoid on the UniTask builder.</summary>
+    /// <summary>Builds a UniTaskVoid on the UniTask builder; the compiler wants each member declared here.</summary>
     public sealed class UniTaskVoidMethodBuilder
     {
         private readonly UniTaskMethodBuilder _builder = new();
