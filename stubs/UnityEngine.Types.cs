@@ -135,7 +135,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
     }
@@ -264,7 +263,6 @@ namespace UnityEngine
         }
 
         public void SetInteger(string name, int value) => _integers[name] = value;
-        public int GetInteger(string name) => _integers.GetValueOrDefault(name);
     }
 
     public class AudioClip : Object { }
