@@ -172,7 +172,10 @@ public class AvatarNavMesh : MonoBehaviour
         {
             _attackTimer = _attackCoolTime;
             _animator.CrossFade("Locomotion", 0.25f);
+            var state = HuntState.Value;
             await UniTask.Delay(TimeSpan.FromSeconds(_delayTime));
+            // A hit or a finish during the delay has changed the state and decides what follows.
+            if (HuntState.Value != state) return;
             // Clears any solo camera left over from a hunt start.
             CinemachineBrain.SoloCamera = null;
             
@@ -190,9 +193,7 @@ public class AvatarNavMesh : MonoBehaviour
         }
 
         target.position = startPoint.transform.position;
-        // Rotation is rebuilt from the start point's local Euler angles, which match its world
-        // rotation only when it has no rotated parent.
-        target.rotation = Quaternion.Euler(startPoint.transform.localEulerAngles);
+        target.rotation = startPoint.transform.rotation;
     }
 
     /// <summary>
@@ -240,8 +241,9 @@ public class AvatarNavMesh : MonoBehaviour
 
         await UniTask.Delay(TimeSpan.FromSeconds(2.0));
         
-        // HuntStart(false) is called whatever the state is when the recovery ends.
-        HuntStart(false);
+        // A hit during the attack leaves Damage or Down, and the damage side resumes the hunt
+        // itself.
+        if (HuntState.Value == EHuntState.Attack) HuntStart(false);
     }
 
     /// <summary>

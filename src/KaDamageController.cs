@@ -23,6 +23,9 @@ public class KaDamageController : MonoBehaviour
     [SerializeField] private float _spinSpeed = 720f;
     [SerializeField] private float _spinReturnDuration = 0.3f;
     [SerializeField] private AudioClip _damageSE;
+    // The model's pose before the first spin; a hit during a spin returns to it, not to the
+    // mid-spin pose.
+    private Quaternion? _originalRotation;
     private void Start()
     {
         // Only values 0 to 3 change the icons; any other value leaves them as they were, and at
@@ -121,7 +124,7 @@ public class KaDamageController : MonoBehaviour
             return;
         }
 
-        var originalRotation = _targetObject.localRotation;
+        var originalRotation = _originalRotation ??= _targetObject.localRotation;
         float elapsed = 0f;
 
         // The spin speed is in degrees per second, so 720 for 1 s turns the model twice around its

@@ -48,6 +48,7 @@ public class KaGameManager : SingletonMonoBehaviour<KaGameManager>
     /// Large enough that ordinary play never reaches IsHuntMax while immune mode is on.
     /// </summary>
     private const float HuntImmuneMaxValue = 99999f;
+    private float _huntMaxValueBeforeImmune;
 
     public float HuntMaxValue
     {
@@ -97,15 +98,20 @@ public class KaGameManager : SingletonMonoBehaviour<KaGameManager>
         if (enabled)
         {
             ResetHunt();
+            if (_huntMaxValue != HuntImmuneMaxValue) _huntMaxValueBeforeImmune = _huntMaxValue;
             _huntMaxValue = HuntImmuneMaxValue;
         }
         else
         {
             ResetHunt();
-            // With no loaded stage settings the immune maximum stays in place after disabling.
+            // With no loaded stage settings the maximum from before immune mode comes back.
             if (StageSettingsLoader.Current != null)
             {
                 _huntMaxValue = StageSettingsLoader.Current.HuntMaxValue;
+            }
+            else if (_huntMaxValue == HuntImmuneMaxValue)
+            {
+                _huntMaxValue = _huntMaxValueBeforeImmune;
             }
         }
     }
@@ -204,11 +210,9 @@ public class KaGameManager : SingletonMonoBehaviour<KaGameManager>
 
     private void OnFireStarted()
     {
-        // Flips before the open or close call. Those calls return early outside gameplay, so the
-        // flag can change while the menu stays as it is.
-        _isESC = !_isESC;
-
-        if (_isESC)
+        // OpenESC and CloseESC set the flag themselves, so a press they ignore outside gameplay
+        // leaves it as it is.
+        if (!_isESC)
         {
             OpenESC();
         }

@@ -121,6 +121,7 @@ public class RuntimeManipulator : MonoBehaviour
             {
                 if (_handle != null)
                 {
+                    TransformHandleManager.Instance.RemoveHandle(_handle);
                     Destroy(_handle.gameObject);
                     _handle = null;
                 }

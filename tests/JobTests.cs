@@ -159,7 +159,7 @@ public class JobTests
         Assert.NotEqual("(0.00, 0.00, 0.00)", Get("Ka/Model Transform localEulerAngles"));
 
         Run("touch Avatar/Hand Ka", "touch Avatar/Hand Ka", "wait 1.6");
-        Assert.Equal(("False", "0"), (Active("Ka"), Get("Ka Health CurrentHealth.CurrentValue")));
+        Assert.Equal(("False", "0", "(0.00, 0.00, 0.00)"), (Active("Ka"), Get("Ka Health CurrentHealth.CurrentValue"), Get("Ka/Model Transform localEulerAngles")));
         Run("wait 4");
         Assert.Equal(("True", "3"), (Active("Ka"), Get("Ka Health CurrentHealth.CurrentValue")));
     }
@@ -173,7 +173,7 @@ public class JobTests
         Run("wait 3.1");
         Assert.Equal(("Hunt", "HitSE", "DamageVoice"), (Get(HuntState), Get("AudioManager AudioSource Played"), Get("Avatar AudioSource Played")));
 
-        Run("touch Avatar/TargetPoints/Hip Ka", "wait 1.1");
+        Run("wait 4.2", "call Avatar AvatarDamageController Damage Avatar/TargetPoints/Hip", "wait 4");
         Assert.Equal(("Down", "1", "True"), (Get(HuntState), Get(AvatarHealth), Active("Avatar/TargetPoints/HipFinish")));
 
         Run("touch Avatar/TargetPoints/HipFinish Ka");
@@ -275,8 +275,8 @@ public class JobTests
         Run("key R", "wait 0.1");
         Assert.Equal("SCALE", Get("Manipulator RuntimeManipulator _handle.Type"));
         Run("key W", "wait 0.1", "key T", "wait 0.1");
-        Assert.Equal(("マニピュレーター: OFF", "", "POSITION"), (Get("FloatingText TextMeshProUGUI text"),
-            Get("Box Renderer sharedMaterials"), Get("Manipulator RuntimeManipulator _currentMode")));
+        Assert.Equal(("マニピュレーター: OFF", "", "POSITION", ""), (Get("FloatingText TextMeshProUGUI text"),
+            Get("Box Renderer sharedMaterials"), Get("Manipulator RuntimeManipulator _currentMode"), Get("Manipulator TransformHandleManager _handles")));
     }
 
     [Fact]
