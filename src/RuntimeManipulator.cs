@@ -119,13 +119,7 @@ public class RuntimeManipulator : MonoBehaviour
 
             if (!_handleVisible)
             {
-                if (_handle != null)
-                {
-                    TransformHandleManager.Instance.RemoveHandle(_handle);
-                    Destroy(_handle.gameObject);
-                    _handle = null;
-                }
-                RemoveOutline();
+                Deselect();
                 SingletonMonoBehaviour<FloatingTextDisplay>.Instance.Show("マニピュレーター: OFF");
             }
             else
