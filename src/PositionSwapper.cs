@@ -30,13 +30,13 @@ public class PositionSwapper : MonoBehaviour
         if (!other.CompareTag("Player")) return;
         if (!_ready) return;
 
-        var playerPos = _target.position;
-        var targetPos = other.transform.position;
+        var targetPos = _target.position;
+        var playerPos = other.transform.position;
 
         // Both positions are read before either is written, so the swap does not read a value it
         // has already moved.
-        other.transform.position = playerPos;
-        _target.position = targetPos;
+        other.transform.position = targetPos;
+        _target.position = playerPos;
 
         if (_audioSource != null && _se != null)
         {
@@ -45,7 +45,7 @@ public class PositionSwapper : MonoBehaviour
 
         if (_effectPrefab != null)
         {
-            var effect = Instantiate(_effectPrefab, playerPos, Quaternion.identity);
+            var effect = Instantiate(_effectPrefab, targetPos, Quaternion.identity);
             Destroy(effect, _effectDuration);
         }
 
