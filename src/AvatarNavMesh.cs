@@ -123,14 +123,14 @@ public class AvatarNavMesh : MonoBehaviour
     /// object is destroyed during a delay. The false path only re-enters Hunt after a hit or an
     /// attack.
     /// </summary>
-    public async void HuntStart(bool _isInit = true)
+    public async void HuntStart(bool isInit = true)
     {
         // The steps between FadeIn and FadeOut run while the screen is dark, so the warps and
         // camera changes are hidden.
-        if (_isInit)
+        if (isInit)
         {
             await UniTask.Delay(TimeSpan.FromSeconds(2.0));
-            await MsProject.SingletonMonoBehaviour<MsProject.CanvasFader>.Instance.FadeIn(default);
+            await MsProject.SingletonMonoBehaviour<MsProject.CanvasFader>.Instance.FadeIn();
             _kaAttackController.CancelAttack();
             _kaAttackController.DetachAndRetreat();
             _unitComponent.Health.FullHeal();
@@ -149,7 +149,7 @@ public class AvatarNavMesh : MonoBehaviour
             WarpToStartPoint(_ka.transform, kaStartPointId, "蚊");
             _animator.CrossFade("Locomotion", 0.25f);
             await UniTask.Delay(TimeSpan.FromSeconds(_delayTime));
-            await MsProject.SingletonMonoBehaviour<MsProject.CanvasFader>.Instance.FadeOut(default);
+            await MsProject.SingletonMonoBehaviour<MsProject.CanvasFader>.Instance.FadeOut();
             // A solo camera overrides priority for one second of the start shot, then control
             // returns to the camera group's face camera.
             CinemachineBrain.SoloCamera = _huntStartVcam;
@@ -226,7 +226,7 @@ public class AvatarNavMesh : MonoBehaviour
         if (_attackPrefab != null)
         {
             var attack = Instantiate(_attackPrefab);
-            attack.transform.position = _attackPoint.transform.position;
+            attack.transform.position = _attackPoint.position;
             attack.transform.LookAt(_ka.transform);
         }
         
