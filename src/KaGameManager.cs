@@ -152,7 +152,7 @@ public class KaGameManager : SingletonMonoBehaviour<KaGameManager>
         {
             // The slider shows a fraction of the current maximum. For example, 5 of 10 gives 0.5.
             // Changing the maximum alone does not refresh it until the value changes again.
-            _huntSlider.value = (float)value / _huntMaxValue;
+            _huntSlider.value = value / _huntMaxValue;
         }).AddTo(this);
 
         SuckValue.Subscribe(value =>
